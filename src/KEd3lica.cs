@@ -61,11 +61,11 @@ namespace KEd3licaBD
         void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
-                // ProgramLogin swallows connection errors and returns 0, so a reconnect whose
-                // login cannot reach the server does not stop here and the retry that follows runs
-                // on the new channel.
+                // ProgramLogin swallows connection errors and returns 0 with 0 in p_data_out, so
+                // that is checked too: a reconnect whose login cannot reach the server stops here
+                // with the error text instead of retrying without a session.
                 throw new COMException(g_Txterror);
             }
         }
@@ -76,7 +76,9 @@ namespace KEd3licaBD
             g_valueB = valueB;
 
             // Each call replaces the channel with a new one from the discovery wrapper; the
-            // previous channel is neither closed nor aborted here.
+            // previous channel, which may be faulted, is aborted to release its connection.
+            if (this.com != null)
+                ((System.ServiceModel.IClientChannel)this.com).Abort();
             var discovery = new KactusDiscovery.ServiceWrapper<ServiceReference.IKEd3licaWCF>(valueA, valueB);
             this.com = discovery.Channel;
         }
@@ -115,14 +117,12 @@ namespace KEd3licaBD
                     return DBNull.Value;
                 return _return;
             }
-            catch (TimeoutException) {
+            catch (TimeoutException ex) {
+                // The server may have applied the delta before the reply timed out, so it is not
+                // sent again: the session is restored and the caller gets the inactivity message.
                 InicializaServer();
 
-                object _return = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (_return == null)
-                    return DBNull.Value;
-                return _return;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -537,14 +537,12 @@ namespace KEd3licaBD
                 pDataOUT = pARROUT;
                 return ire;
             }
-            catch (TimeoutException) {
+            catch (TimeoutException ex) {
+                // The statement may have run on the server before the reply timed out, so it is
+                // not sent again: the session is restored and the caller gets the inactivity message.
                 InicializaServer();
 
-                object[] pArr = (object[])pDataIN;
-                object[] pARROUT;
-                int ire = com.EjecutarSQL(pArr, out pARROUT, out pStError);
-                pDataOUT = pARROUT;
-                return ire;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -156,13 +156,14 @@ public class KEd3licaTests : IDisposable
     }
 
     [Fact]
-    public void AfterARestartGetRecordsAndEjecutarSQLLogInAgainButExecuteAndManejoTransacFail()
+    public void AfterARestartGetRecordsRetriesEjecutarSQLLogsInAgainAndExecuteAndManejoTransacFail()
     {
         Login();
         RestartServer();
         Assert.Equal("AS_GetRecords 'prov' | 5 | 0 | 'select' | ['p'] | 'od'", GetRecords());
         RestartServer();
-        Assert.Equal(1, server.EjecutarSQL(new object[] { "update" }, out dataOut, out error));
+        var sql = Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "update" }, out dataOut, out error));
+        Assert.Contains("ingrese nuevamente", sql.Message);
         Assert.Equal(3, console.ToString().Split(new[] { "ProgramLogin ['admin', 'secret']" }, StringSplitOptions.None).Length - 1);
         RestartServer();
         Assert.Throws<COMException>(() => server.AS_Execute("prov", "delete", ref parameters, ref ownerData));
@@ -171,6 +172,30 @@ public class KEd3licaTests : IDisposable
         RestartServer();
         var ex = Assert.Throws<COMException>(() => server.ManejoTransac(new object[] { "begin" }, out dataOut, out error));
         Assert.Contains("ingrese nuevamente", ex.Message);
+    }
+
+    // The server runs EjecutarSQL and AS_ApplyUpdates, then drops the session before the reply.
+    class ReplyLosingWriter : StringWriter
+    {
+        public override void WriteLine(string value)
+        {
+            base.WriteLine(value);
+            if (value.StartsWith("EjecutarSQL") || value.StartsWith("AS_ApplyUpdates")) OperationContext.Current.Channel.Abort();
+        }
+    }
+
+    [Fact]
+    public void EjecutarSQLAndApplyUpdatesWhoseReplyIsLostAreNotSentAgain()
+    {
+        var lines = new ReplyLosingWriter();
+        Console.SetOut(lines);
+        Login();
+        Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "insert" }, out dataOut, out error));
+        Assert.Throws<COMException>(() => server.AS_ApplyUpdates("prov", new byte[] { 1 }, -1, out count, ref ownerData));
+        int Calls(string call) => lines.ToString().Split(new[] { call }, StringSplitOptions.None).Length - 1;
+        Assert.Equal(1, Calls("EjecutarSQL ['insert']"));
+        Assert.Equal(1, Calls("AS_ApplyUpdates 'prov' | 01"));
+        Assert.Equal(3, Calls("ProgramLogin"));
     }
 
     [Fact]
