@@ -46,8 +46,8 @@ namespace KEd3licaBD
         object g_data_out;
         string g_Txterror;
 
-        string g_valueA;
-        string g_valueB;
+        string g_server;
+        string g_service;
 
         public KEd3lica()
         {
@@ -60,7 +60,7 @@ namespace KEd3licaBD
         /// </summary>
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
                 // ProgramLogin swallows connection errors and returns 0 with 0 in p_data_out, so
@@ -72,8 +72,8 @@ namespace KEd3licaBD
 
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = valueA;
+            g_service = valueB;
 
             // Each call replaces the channel with a new one from the discovery wrapper; the
             // previous channel, which may be faulted, is aborted to release its connection.

@@ -23,11 +23,11 @@ namespace AppServer
             host.Close();
         }
 
-        /// <summary>Listens at net.tcp://{valueA}/{valueB}, as KactusDiscovery.ServiceWrapper connects.</summary>
-        public static ServiceHost Open(string valueA, string valueB)
+        /// <summary>Listens at net.tcp://{server}/{service}, as KactusDiscovery.ServiceWrapper connects.</summary>
+        public static ServiceHost Open(string server, string service)
         {
             var host = new ServiceHost(typeof(KEd3licaService));
-            host.AddServiceEndpoint(typeof(IKEd3licaWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://" + valueA + "/" + valueB);
+            host.AddServiceEndpoint(typeof(IKEd3licaWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://" + server + "/" + service);
             host.Open();
             return host;
         }
