@@ -355,23 +355,23 @@ namespace KEd3licaBD
 
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] OdIN;
+            object[] pArrIn;
             // DBNull becomes a one-element array holding "" so the service always gets an array;
             // any other input has to be an object array or the cast fails outside the try block.
             if (pDataIN is DBNull)
             {
-                OdIN = new object[1];
-                OdIN[0] = "";
+                pArrIn = new object[1];
+                pArrIn[0] = "";
             }
             else
             {
-                OdIN = (object[])pDataIN;
+                pArrIn = (object[])pDataIN;
             }
 
             try
             {
                 object[] ret_pDataOUT;
-                int iret = com.Generic(OdIN, out ret_pDataOUT);
+                int iret = com.Generic(pArrIn, out ret_pDataOUT);
                 pDataOUT = ret_pDataOUT;
 
                 return iret;
@@ -531,11 +531,11 @@ namespace KEd3licaBD
                 // first call reached the server before the connection dropped.
                 InicializaServer();
 
-                object[] pArr = (object[])pDataIN;
-                object[] pARROUT;
-                int ire = com.EjecutarSQL(pArr, out pARROUT, out pStError);
-                pDataOUT = pARROUT;
-                return ire;
+                object[] pArrIn = (object[])pDataIN;
+                object[] pArrOut;
+                int iret = com.EjecutarSQL(pArrIn, out pArrOut, out pStError);
+                pDataOUT = pArrOut;
+                return iret;
             }
             catch (TimeoutException ex) {
                 // The statement may have run on the server before the reply timed out, so it is
@@ -555,10 +555,10 @@ namespace KEd3licaBD
         {
             try
             {
-                object[] l_d = (object[])pDataIn;
-                object[] l_ret;
-                int iret = com.ManejoTransac(l_d, out l_ret, out pStError);
-                pDataOut = l_ret;
+                object[] pArrIn = (object[])pDataIn;
+                object[] pArrOut;
+                int iret = com.ManejoTransac(pArrIn, out pArrOut, out pStError);
+                pDataOut = pArrOut;
                 return iret;
             }
             catch (System.ServiceModel.FaultException ex) {
