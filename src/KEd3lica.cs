@@ -468,8 +468,7 @@ namespace KEd3licaBD
             try
             {
                 object[] pArreglo = (object[])pDataIN;
-                int iret = com.GenerarRMT(pArreglo);
-                return iret;
+                return com.GenerarRMT(pArreglo);
             }
             catch (System.ServiceModel.FaultException ex) {
                 throw new COMException(ex.Message);
