@@ -39,6 +39,11 @@ public class KEd3licaTests : IDisposable
         host = AppServer.KEd3licaService.Open(Address, Service);
     }
 
+    static int Calls(StringWriter lines, string call)
+    {
+        return lines.ToString().Split(new[] { call }, StringSplitOptions.None).Length - 1;
+    }
+
     object GetRecords()
     {
         return server.AS_GetRecords("prov", 5, out count, 0, "select", ref parameters, ref ownerData);
@@ -164,7 +169,7 @@ public class KEd3licaTests : IDisposable
         RestartServer();
         var sql = Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "update" }, out dataOut, out error));
         Assert.Contains("ingrese nuevamente", sql.Message);
-        Assert.Equal(3, console.ToString().Split(new[] { "ProgramLogin ['admin', 'secret']" }, StringSplitOptions.None).Length - 1);
+        Assert.Equal(3, Calls(console, "ProgramLogin ['admin', 'secret']"));
         RestartServer();
         Assert.Throws<COMException>(() => server.AS_Execute("prov", "delete", ref parameters, ref ownerData));
         server.Set_Appserver(Address, Service);
@@ -192,10 +197,9 @@ public class KEd3licaTests : IDisposable
         Login();
         Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "insert" }, out dataOut, out error));
         Assert.Throws<COMException>(() => server.AS_ApplyUpdates("prov", new byte[] { 1 }, -1, out count, ref ownerData));
-        int Calls(string call) => lines.ToString().Split(new[] { call }, StringSplitOptions.None).Length - 1;
-        Assert.Equal(1, Calls("EjecutarSQL ['insert']"));
-        Assert.Equal(1, Calls("AS_ApplyUpdates 'prov' | 01"));
-        Assert.Equal(3, Calls("ProgramLogin"));
+        Assert.Equal(1, Calls(lines, "EjecutarSQL ['insert']"));
+        Assert.Equal(1, Calls(lines, "AS_ApplyUpdates 'prov' | 01"));
+        Assert.Equal(3, Calls(lines, "ProgramLogin"));
     }
 
     [Fact]
